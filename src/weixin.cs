@@ -151,6 +151,20 @@ public abstract class weixin
     /// <param name="content">发送的文字内容</param>
     public static bool SendMessage_ort(string fakeid, string content)
     {
+        // The content and fakeid are inserted into the form body without URL encoding, so
+        // characters such as & or = in the content change the posted fields.
+        string postString = string.Format("type=1&content={0}&tofakeid={1}&imgcode=&token={2}&lang=zh_CN&random=&t=ajax-response", content, fakeid, Token);
+        return SendSingle(fakeid, content, postString);
+    }
+
+    /// <summary>
+    /// 向一个用户发送消息请求，SendMessage_ort 和图文发送共用
+    /// </summary>
+    /// <param name="fakeid">用户唯一ID</param>
+    /// <param name="content">写入日志的内容</param>
+    /// <param name="postString">发送的表单</param>
+    protected static bool SendSingle(string fakeid, string content, string postString)
+    {
         // A random 1000–4999 ms delay comes before every send.
         System.Threading.Thread.Sleep(random1());
         bool ret = false;
@@ -162,10 +176,6 @@ public abstract class weixin
         sendRequest.UserAgent = @"Mozilla/5.0 (Windows NT 5.1; rv:2.0.1) Gecko/20100101 Firefox/4.0.1";
         sendRequest.ContentType = "application/x-www-form-urlencoded";
 
-
-        // The content and fakeid are inserted into the form body without URL encoding, so
-        // characters such as & or = in the content change the posted fields.
-        string postString = string.Format("type=1&content={0}&tofakeid={1}&imgcode=&token={2}&lang=zh_CN&random=&t=ajax-response", content, fakeid, Token);
         byte[] sendData = Encoding.UTF8.GetBytes(postString);
         sendRequest.ContentLength = sendData.Length;
 
@@ -1084,7 +1094,7 @@ public abstract class weixin
     /// </summary>
     /// <param name="pageUrl">页面的URL</param>
     /// <returns>HTML代码</returns>
-    private static string GetPageHtml(string pageUrl)
+    protected static string GetPageHtml(string pageUrl)
     {
         try
         {
