@@ -51,7 +51,7 @@ public abstract class weixin
         if (!mytoken)
         {
             //密码编码
-            password = MD5Encrypt(LoginPasswrod);
+            password = MD5Encrypt(password);
             string verifyCode =  string.Empty;
             // An empty verifyCode_input sends an empty imgcode field.
             if (verifyCode_input != string.Empty)
@@ -1101,9 +1101,12 @@ public abstract class weixin
             HttpWebRequest myrequest = (HttpWebRequest)WebRequest.Create(pageUrl);
             myrequest.CookieContainer = cookieContainer;
             myrequest.UserAgent = @"Mozilla/5.0 (Windows NT 5.1; rv:2.0.1) Gecko/20100101 Firefox/4.0.1";
-            HttpWebResponse webresponse = (HttpWebResponse)myrequest.GetResponse();
-            StreamReader streamreader = new StreamReader(webresponse.GetResponseStream(), System.Text.Encoding.UTF8);
-            return streamreader.ReadToEnd();
+            // The response is closed, so that its connection goes back to the pool.
+            using (HttpWebResponse webresponse = (HttpWebResponse)myrequest.GetResponse())
+            {
+                StreamReader streamreader = new StreamReader(webresponse.GetResponseStream(), System.Text.Encoding.UTF8);
+                return streamreader.ReadToEnd();
+            }
         }
         catch
         { return string.Empty; }
