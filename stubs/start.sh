@@ -15,6 +15,8 @@ if [ ! -f "$run/cert.pem" ]; then
   openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=mp.weixin.qq.com \
     -addext subjectAltName=DNS:mp.weixin.qq.com -keyout "$run/key.pem" -out "$run/cert.pem" 2>/dev/null
 fi
+# cert-sync keeps a trusted certificate of the same subject that an older cert.pem left: drop it first.
+rm -f "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -noout -subject_hash -in "$run/cert.pem").0"
 cert-sync --user "$run/cert.pem" >/dev/null
 
 # Under Mono the window's 宋体 falls back to a font too tall for its buttons' text: use AR PL UMing.
