@@ -7,7 +7,7 @@ items come from weixin_data.json; sessions, new messages and what was sent are k
 Its own calls, on either port: POST /stub/reset (back to the data file), POST /stub/receive
 (fakeid, content: a follower sends the account a message), GET /stub/sent (what the account sent).
 
-Usage: weixin_server.py CERT.pem KEY.pem [HTTPS_PORT] [HTTP_PORT]
+Usage: weixin_server.py CERT.pem KEY.pem
 """
 import hashlib
 import json
@@ -205,15 +205,11 @@ class Handler(BaseHTTPRequestHandler):
         sys.stderr.write("%s %s\n" % (self.command, self.path))
 
 
-def serve(server):
-    threading.Thread(target=server.serve_forever, daemon=True).start()
-
-
 if __name__ == "__main__":
     reset()
-    https = ThreadingHTTPServer(("127.0.0.1", int(sys.argv[3]) if len(sys.argv) > 3 else 443), Handler)
+    https = ThreadingHTTPServer(("127.0.0.1", 443), Handler)
     context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
     context.load_cert_chain(sys.argv[1], sys.argv[2])
     https.socket = context.wrap_socket(https.socket, server_side=True)
-    serve(https)
-    ThreadingHTTPServer(("127.0.0.1", int(sys.argv[4]) if len(sys.argv) > 4 else 80), Handler).serve_forever()
+    threading.Thread(target=https.serve_forever, daemon=True).start()
+    ThreadingHTTPServer(("127.0.0.1", 80), Handler).serve_forever()
