@@ -90,6 +90,7 @@ public abstract class weixin
                 // Login and send responses are decoded with the system default code page, while
                 // GetJsonData and GetPageHtml use UTF-8.
                 var loginResponseStr = new StreamReader(loginResponse.GetResponseStream(), Encoding.Default).ReadToEnd();
+                loginResponse.Close();
 
                   weixin.LoginResult login  = JsonConvert.DeserializeObject<weixin.LoginResult>(loginResponseStr);
                 Login_info = login.ErrMsg.ToString();
@@ -187,12 +188,13 @@ public abstract class weixin
         HttpWebResponse sendResponse = (HttpWebResponse)sendRequest.GetResponse();
 
         var sendResponseStr = new StreamReader(sendResponse.GetResponseStream(), Encoding.Default).ReadToEnd();
+        sendResponse.Close();
         try
         {
             JObject json = JObject.Parse(sendResponseStr);
-            // Success is detected by "ok" appearing at index 2 or later in the re-serialized JSON.
-            // It is not read from a specific field.
-            if (json.ToString().IndexOf("ok")>1)
+            // Success is detected by the JSON string "ok" appearing at index 2 or later in the
+            // re-serialized JSON. It is not read from a specific field.
+            if (json.ToString().IndexOf("\"ok\"")>1)
             {
                 ret = true;
                 // Login_Error also carries success text. OASendMessage inspects it after a failed
@@ -252,6 +254,7 @@ public abstract class weixin
         HttpWebResponse sendResponse = (HttpWebResponse)sendRequest.GetResponse();
 
         var sendResponseStr = new StreamReader(sendResponse.GetResponseStream(), Encoding.Default).ReadToEnd();
+        sendResponse.Close();
         try
         {
             JObject json = JObject.Parse(sendResponseStr);
@@ -322,7 +325,7 @@ public abstract class weixin
                     }                 
                 }              
             }
-            weixin.strLoingMinutes = DateTime.Now.ToString();
+            weixin.LoginInfo.CreateDate = DateTime.Now;
             // SendTime accumulates across calls and is used again as the per-reply pause in
             // Get_AllNewMessage.
             System.Threading.Thread.Sleep(SendTime);
@@ -520,9 +523,9 @@ public abstract class weixin
                 System.Threading.Thread.Sleep(weixin.random1());
                 string sql = "select content,content1 from  weixin_reply_keyword  where  keyword like @keyword";
                 // The keyword is matched with LIKE '%str%', and only the first returned row's
-                // content is used. An empty str matches every row with a non-null keyword.
+                // content is used. An empty str, with no keyword found, gets the default reply.
                 dtKeyreply = MySqlHelper.GetDataSet(MySqlHelper.Conn, CommandType.Text, sql, new MySqlParameter[] { new MySqlParameter("@keyword", "%" + str + "%") }).Tables[0];
-                if (dtKeyreply.Rows.Count > 0)
+                if (str.Length > 0 && dtKeyreply.Rows.Count > 0)
                 {
                     strReplay = dtKeyreply.Rows[0][0].ToString();
 
@@ -746,10 +749,15 @@ public abstract class weixin
         string url = @"https://mp.weixin.qq.com/cgi-bin/getregions?id=10185&t=ajax-getregions&lang=zh_CN";
         string refererUrl = @"https://mp.weixin.qq.com/cgi-bin/getmessage?t=wxm-message&lang=zh_CN&count=50&token=" + Token;
         string jsonData = GetJsonData(url, refererUrl);
-        JToken jt = JToken.Parse(jsonData);
         // The session counts as valid only when the response JSON has a "num" field. A non-JSON
-        // reply, such as a login page, makes Parse throw instead of returning false.
-        return jt["num"] != null;
+        // reply, such as a login page, counts as invalid.
+        try
+        {
+            JToken jt = JToken.Parse(jsonData);
+            return jt["num"] != null;
+        }
+        catch
+        { return false; }
     }
 
     /// <summary>
@@ -785,7 +793,7 @@ public abstract class weixin
                 HasReply = ((JValue)json["hasReply"]).ToString() == "0" ? false : true,
                 FakeId = Convert.ToInt64(((JValue)json["fakeId"]).ToString()),
                 NickName = Convert.ToString(json["nickName"]),
-                RemarkName = Convert.ToString(json["nickName"]),
+                RemarkName = Convert.ToString(json["remarkName"]),
                 CreateDateTime = ConvertTime(Convert.ToInt64(((JValue)json["dateTime"]).ToString())),
                 Icon = Convert.ToString(json["icon"]),
                 MeaasgeContent = Convert.ToString(json["content"]),
@@ -800,7 +808,7 @@ public abstract class weixin
                 Description = Convert.ToString(json["desc"]),
                 Title = Convert.ToString(json["title"]),
                 AppName = Convert.ToString(json["appName"]),
-                ContentUrl = Convert.ToString(json["bcardNickName"]),
+                ContentUrl = Convert.ToString(json["contentUrl"]),
                 BcardNickName = Convert.ToString(json["bcardNickName"]),
                 BcardUserName = Convert.ToString(json["bcardUserName"]),
                 BcardFakeId = Convert.ToInt64(((JValue)json["bcardFakeId"]).ToString())
@@ -1083,10 +1091,11 @@ public abstract class weixin
 
         newStream.Close();
 
-        HttpWebResponse getResponse = (HttpWebResponse)getRequest.GetResponse();
-
-        StreamReader streamReader = new StreamReader(getResponse.GetResponseStream(), Encoding.UTF8);
-        return streamReader.ReadToEnd();
+        using (HttpWebResponse getResponse = (HttpWebResponse)getRequest.GetResponse())
+        {
+            StreamReader streamReader = new StreamReader(getResponse.GetResponseStream(), Encoding.UTF8);
+            return streamReader.ReadToEnd();
+        }
     }
 
     /// <summary>
@@ -1308,11 +1317,11 @@ public abstract class weixin
     /// <returns></returns>
     public static string Get_Keyword(string test)
     {
-        // The message text goes into the query string unencoded. Keywords are taken from the <em>
-        // highlights in the result page.
-        string url = string.Format("http://www.baidu.com/s?wd={0}", test);
+        // Keywords are taken from the <em> highlights in the result page.
+        string url = string.Format("http://www.baidu.com/s?wd={0}", Uri.EscapeDataString(test));
         string html = GetPageHtml(url);
-        if (html == null)
+        // GetPageHtml gives an empty page when the request fails.
+        if (string.IsNullOrEmpty(html))
         {
             MessageBox.Show("网络异常");
             return "";
@@ -1331,9 +1340,9 @@ public abstract class weixin
             // an earlier keyword.
             if (r.IndexOf(sResult) < 0)
             {
-                // The result holds labels and line breaks around each keyword and is used whole as
-                // the LIKE pattern.
-                r = r + "\r\n关键字：" + sResult + "\r\n";
+                // The keywords are joined as they are, and the result is used whole as the LIKE
+                // pattern.
+                r = r + sResult;
             }
         }
 

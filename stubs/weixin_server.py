@@ -197,8 +197,11 @@ class Handler(BaseHTTPRequestHandler):
                 result, sid = login(p)
                 return self.reply(result, "application/json", sid)
             live = p.get("token") is not None and STATE["sessions"].get(cookies.get("slave_sid")) == p["token"]
+            if self.command == "POST" and name == "getregions" and cookies.get("slave_sid") and not live:
+                # A session that has expired gets the login page for the region probe, not JSON.
+                return self.reply("<html><body>请重新登录</body></html>", "text/html")
             if self.command == "POST":
-                return self.reply(json_call(name, p) if live else error(200003, "invalid session"), "application/json")
+                return self.reply(json_call(name, p) if live else error(200003, "invalid token"), "application/json")
             return self.reply("<html><body>%s</body></html>" % (page(name, p) if live else "请重新登录"), "text/html")
 
     def log_message(self, fmt, *args):

@@ -36,7 +36,6 @@ static class Stand
     {
         Call("reset", "");
         weixin.SendTime = 0;
-        weixin.strLoingMinutes = "3";
     }
 
     /// <summary>A follower sends the account a message; returns its id.</summary>

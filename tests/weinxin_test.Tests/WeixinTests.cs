@@ -109,6 +109,8 @@ public class WeixinTests
     {
         Stand.Login();
         weixin.OASendMessage(Batch("3000000001", "3000000002", "3999999999"));
+        weixin.Check_cookie_timeout();
+        Assert.Equal("3", weixin.strLoingMinutes);
         Assert.Equal("3000000001,1,sent|3000000002,0,用户设置了拒收或者取消关注|3999999999,0,用户设置了拒收或者取消关注",
             Users("3000000001", "3000000002", "3999999999"));
         Assert.Equal(0, weixin.SqlTime);
@@ -137,18 +139,21 @@ public class WeixinTests
         Exec("insert into weixin_reply_keyword (keyword,content,content1) values (@p0,@p1,'')", "红烧肉", "红烧肉做法见今日图文");
         int first = Stand.Receive("3000000001", "红烧");
         int second = Stand.Receive("3000000002", "今天北京天气怎么样");
+        int third = Stand.Receive("3000000003", "红烧肉要炖多久呢");
+        int fourth = Stand.Receive("3000000001", "请问明天开门吗");
         Exec("delete from weixin_getmessageinfo where id>=@p0", first - 2);
         weixin.LastMessageID = (first - 1).ToString();
         weixin.Get_AllNewMessage();
-        Assert.Equal(new[] { "3000000001:红烧肉做法见今日图文" }, Stand.Sent());
-        Assert.Equal(second + ",3000000002,\r\n关键字：天气\r\n\r\n关键字：北京\r\n,自动回复：稍后回复您,0|" + first + ",3000000001,红烧,红烧肉做法见今日图文,1",
+        Assert.Equal(new[] { "3000000001:自动回复：稍后回复您", "3000000003:红烧肉做法见今日图文", "3000000001:红烧肉做法见今日图文" }, Stand.Sent());
+        Assert.Equal(fourth + ",3000000001,,自动回复：稍后回复您,1|" + third + ",3000000003,红烧肉,红烧肉做法见今日图文,1|"
+            + second + ",3000000002,天气北京,自动回复：稍后回复您,0|" + first + ",3000000001,红烧,红烧肉做法见今日图文,1",
             Stand.Sql("select id,fakeid,Keyword,Reply_Content,Reply_Status from weixin_getmessageinfo where id>=@p order by id desc", new MySqlParameter("@p", first - 2)));
     }
 
     [Fact]
-    public void GetKeyword_LabelsEachHighlightedWordOfTheSearchPage()
+    public void GetKeyword_GivesEachHighlightedWordOfTheSearchPage()
     {
-        Assert.Equal("\r\n关键字：天气\r\n\r\n关键字：北京\r\n", weixin.Get_Keyword("今天北京天气怎么样"));
+        Assert.Equal("天气北京", weixin.Get_Keyword("今天北京天气怎么样"));
         Assert.Equal("", weixin.Get_Keyword("没有的词"));
     }
 
