@@ -147,6 +147,8 @@ namespace weinxin_test {
         private void button3_Click(object sender, EventArgs e) {
             try {
                 News_Pic = MyNewWeixin.GetNewsPic();
+                checkedListBox2.Items.Clear();
+                appMsgId = "";
                 textBox2.Text = "";
                 textBox1.Text = "";
                 send_sum = 0;
@@ -191,12 +193,19 @@ namespace weinxin_test {
                 MessageBox.Show("请选择群发用户和输入需要发送的内容或者图文编号", "温馨提示！");
                 return;
             }
+            // The interval is read before the button greys, so a bad value leaves the button usable.
+            int seconds;
+            if (!int.TryParse(comboBox2.Text, out seconds)) {
+                MessageBox.Show("发送间隔请输入秒数！", "温馨提示！");
+                return;
+            }
             //发送动作
             button2.Enabled = false;//按钮灰色
             SendStr = textBox1.Text;
             // The combo text is in seconds and is stored in milliseconds, for example "3" becomes
             // 3000.
-            weixin.SendTime = 1000 * Convert.ToInt32(comboBox2.Text);
+            weixin.SendTime = 1000 * seconds;
+            send_sum = 0;
             sendlist.Items.Clear();
             // Takes a snapshot of the checked fakeids, so changes to the checks during the send
             // have no effect on it.
@@ -250,6 +259,9 @@ namespace weinxin_test {
             // This path is only shown in the status text; nothing here writes to it.
             String weixin_logerror = "\\log\\" + " Sendok 或者 SendError" + DateTime.Now.ToString("yyyyMMdd") + ".log"; //日期log 日志
             QSendinfo = "选择用户数：" + sendlist.Items.Count + "发送成功：" + send_sum.ToString() + "\r\n" + "发送日志：" + weixin_logerror;
+            if (e.Error != null) {
+                MessageBox.Show("发送异常，已停止发送！" + e.Error.ToString(), "温馨提示！");
+            }
             Application.DoEvents();
             // The pause lets the timer show the final summary before it stops.
             Thread.Sleep(1000);
@@ -323,8 +335,8 @@ namespace weinxin_test {
                 }
                 for (int i = 0; i < userlist1.Count(); i++) {
                     MyNewWeixin.insertUserinfotoAccess(userlist1[i]);
-                    MessageBox.Show("OK！", "温馨提示！");
                 }
+                MessageBox.Show("OK！", "温馨提示！");
 
             } catch (Exception ee) {
                 MessageBox.Show("保存到 Access 错误了！" + ee.ToString(), "温馨提示！");

@@ -15,9 +15,8 @@ public class WindowTests
         Stand.WriteConfig();
         weixin.groups = null;
         Window w = new Window();
-        // The window keeps these in static fields, which outlive a window within this process.
+        // The window keeps this in a static field, which outlives a window within this process.
         w.Set("appMsgId", "");
-        w.Set("send_sum", 0);
         return w;
     }
 
