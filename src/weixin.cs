@@ -115,7 +115,7 @@ public abstract class weixin
                   string[] arr2 = str2.Split(delimeters);
                   if (arr2.Length >= 2)
                   {
-                      strToken = arr2[1].ToString();
+                      strToken = arr2[1];
                       // The cookies and token are stored only once a token has been parsed. Every
                       // later request reuses this container.
                       cookieContainer = cook;
@@ -124,8 +124,6 @@ public abstract class weixin
                       LoginInfo.Token = strToken;
                       LoginInfo.CreateDate = DateTime.Now;
                       Token = strToken;
-
-                      cookieContainer = cook;
                   }
               }
          }
@@ -204,7 +202,7 @@ public abstract class weixin
             }
             else
             {
-                Login_Error =  sendResponseStr.ToString(); 
+                Login_Error =  sendResponseStr; 
                 MyNewWeixin.WriteMyLog("SendError", fakeid + Login_Error);
             }
         }
@@ -370,7 +368,7 @@ public abstract class weixin
         return messageList;
     }
 
-    #region 493 根据最新消息ID获取这个ID后的结果集 注意500分页
+    #region 根据最新消息ID获取这个ID后的结果集 注意500分页
     /// <summary>
     /// 根据最新消息ID获取这个ID后的结果集 注意500分页
     /// </summary>
@@ -443,7 +441,7 @@ public abstract class weixin
 
     #endregion
 
-    #region 493 消息用户聊天内容
+    #region 消息用户聊天内容
     /// <summary>
     /// 消息用户聊天内容
     /// </summary>
@@ -471,7 +469,7 @@ public abstract class weixin
     }
     #endregion
 
-    #region 493 获取MSGID后的新消息数量
+    #region 获取MSGID后的新消息数量
     /// <summary>
     /// 获取MSGID后的新消息数量
     /// </summary>
@@ -489,7 +487,7 @@ public abstract class weixin
 
     #endregion
 
-    #region 493 获取最新消息数量 验证用过的
+    #region 获取最新消息数量 验证用过的
     /// <summary>
     /// 获取最新消息并自动回复
     /// </summary>
@@ -505,20 +503,20 @@ public abstract class weixin
             foreach (MessageInfo message in messageList)           
             {
                 Application.DoEvents();
-                string test = message.MeaasgeContent;
+                string text = message.MeaasgeContent;
                 string str = "";
                 string strReplay = "";
                 bool bl_reply = false;
                 Application.DoEvents();
                 // Messages of four characters or fewer are used whole as the keyword. Longer ones
                 // go through Get_Keyword.
-                if (test.Length <= 4)
+                if (text.Length <= 4)
                 {
-                    str = test;
+                    str = text;
                 }
                 else
                 {
-                    str = weixin.Get_Keyword(test);
+                    str = weixin.Get_Keyword(text);
                 }
                 System.Threading.Thread.Sleep(weixin.random1());
                 string sql = "select content,content1 from  weixin_reply_keyword  where  keyword like @keyword";
@@ -582,7 +580,7 @@ public abstract class weixin
         };
     }
     #endregion
-    #region 493 获取所有客户openID
+    #region 获取所有客户openID
 
     /// <summary>
     /// 获取所有用户的信息
@@ -634,7 +632,7 @@ public abstract class weixin
             {
                 for (int i = 0; i < jArray.Count; i++)
                 {
-                    string FakeId = (jArray[i]["fakeId"]).ToString();
+                    string FakeId = jArray[i]["fakeId"].ToString();
                     if (string.IsNullOrEmpty(FakeId))
                     {
                         continue;
@@ -684,8 +682,8 @@ public abstract class weixin
                     Country = Convert.ToString(jObject["Country"]),
                     Province = Convert.ToString(jObject["Province"]),
                     City = Convert.ToString(jObject["City"]),
-                    Sex = Convert.ToInt32(((JValue)jObject["Sex"]).ToString()),
-                    GroupID = Convert.ToInt32(((JValue)jObject["GroupID"]).ToString()),
+                    Sex = Convert.ToInt32(jObject["Sex"].ToString()),
+                    GroupID = Convert.ToInt32(jObject["GroupID"].ToString()),
                     UserImage=@"https://mp.weixin.qq.com/cgi-bin/getheadimg?token=" + Token + "&fakeid=" + fakeId
                 };
                 // The group name comes from the Groups array in the same contact response.
@@ -694,7 +692,7 @@ public abstract class weixin
                 {
                     // First throws when no entry matches GroupID, and the catch below then returns
                     // null for the whole user, not a user without a group name.
-                    var jUserGroup = groupArr.First(a => ((JValue)a["GroupId"]).ToString() == ((JValue)jObject["GroupID"]).ToString());
+                    var jUserGroup = groupArr.First(a => a["GroupId"].ToString() == jObject["GroupID"].ToString());
 
                     if (jUserGroup != null)
                     {
@@ -703,7 +701,7 @@ public abstract class weixin
                 }
                 return userInfo;
             }
-            catch (Exception e)
+            catch
             { return null; }
         }
     }
@@ -729,7 +727,7 @@ public abstract class weixin
                     {
                         groupList.Add(new UserGroupInfo()
                         {
-                            GroupId = Convert.ToInt32(((JValue)jArray[i]["GroupId"]).ToString()),
+                            GroupId = Convert.ToInt32(jArray[i]["GroupId"].ToString()),
                             GroupName = Convert.ToString(jArray[i]["GroupName"])
                         });
                     }
@@ -787,23 +785,23 @@ public abstract class weixin
         {
             return new MessageInfo()
             {
-                Id = Convert.ToInt64(((JValue)json["id"]).ToString()),
-                MessageType = Convert.ToInt32(((JValue)json["type"]).ToString()),
-                FileId = Convert.ToInt32(((JValue)json["fileId"]).ToString()),
-                HasReply = ((JValue)json["hasReply"]).ToString() == "0" ? false : true,
-                FakeId = Convert.ToInt64(((JValue)json["fakeId"]).ToString()),
+                Id = Convert.ToInt64(json["id"].ToString()),
+                MessageType = Convert.ToInt32(json["type"].ToString()),
+                FileId = Convert.ToInt32(json["fileId"].ToString()),
+                HasReply = json["hasReply"].ToString() != "0",
+                FakeId = Convert.ToInt64(json["fakeId"].ToString()),
                 NickName = Convert.ToString(json["nickName"]),
                 RemarkName = Convert.ToString(json["remarkName"]),
-                CreateDateTime = ConvertTime(Convert.ToInt64(((JValue)json["dateTime"]).ToString())),
+                CreateDateTime = ConvertTime(Convert.ToInt64(json["dateTime"].ToString())),
                 Icon = Convert.ToString(json["icon"]),
                 MeaasgeContent = Convert.ToString(json["content"]),
-                PlayLength = Convert.ToInt32(((JValue)json["playLength"]).ToString()),
-                Length = Convert.ToInt32(((JValue)json["length"]).ToString()),
+                PlayLength = Convert.ToInt32(json["playLength"].ToString()),
+                Length = Convert.ToInt32(json["length"].ToString()),
                 Source = Convert.ToString(json["source"]),
-                Starred = ((JValue)json["starred"]).ToString() == "0" ? false : true,
-                Status = Convert.ToInt32(((JValue)json["status"]).ToString()),
-                SubType = Convert.ToInt32(((JValue)json["subtype"]).ToString()),
-                ShowType = Convert.ToInt32(((JValue)json["showType"]).ToString()),
+                Starred = json["starred"].ToString() != "0",
+                Status = Convert.ToInt32(json["status"].ToString()),
+                SubType = Convert.ToInt32(json["subtype"].ToString()),
+                ShowType = Convert.ToInt32(json["showType"].ToString()),
 
                 Description = Convert.ToString(json["desc"]),
                 Title = Convert.ToString(json["title"]),
@@ -811,10 +809,10 @@ public abstract class weixin
                 ContentUrl = Convert.ToString(json["contentUrl"]),
                 BcardNickName = Convert.ToString(json["bcardNickName"]),
                 BcardUserName = Convert.ToString(json["bcardUserName"]),
-                BcardFakeId = Convert.ToInt64(((JValue)json["bcardFakeId"]).ToString())
+                BcardFakeId = Convert.ToInt64(json["bcardFakeId"].ToString())
             };
         }
-        catch (Exception ex)
+        catch
         {
             return null;
         }
@@ -1157,7 +1155,7 @@ public abstract class weixin
         DateTime startTime = new DateTime(1970, 1, 1); // 当地时区
         // Adds 28800 seconds (8 hours) to the Unix seconds, then multiplies by 10,000,000 ticks
         // per second. For example, time 0 gives 1970-01-01 08:00 with an unspecified DateTimeKind.
-        long ct = (time + 28800) * 10000000L + startTime.Ticks;
+        long ct = (time + 28800) * TimeSpan.TicksPerSecond + startTime.Ticks;
         DateTime dt = new DateTime(ct);
         return dt;
     }
@@ -1180,9 +1178,9 @@ public abstract class weixin
         s = s.Replace("\"", "");
         s = s.Replace("|", "").Trim();
         // Sets both copies of the account id used by GetUserGroupJsonData.
-        Login_fakeID = s.ToString();
-        LoginInfo.Login_fakeID = s.ToString();
-        return s.ToString();
+        Login_fakeID = s;
+        LoginInfo.Login_fakeID = s;
+        return s;
     }
     #endregion
     /// <summary>
@@ -1210,7 +1208,7 @@ public abstract class weixin
             {
                 groups.Add(new UserGroupInfo()
                 {
-                    GroupId = Convert.ToInt32(((JValue)jArray[i]["id"]).ToString()),
+                    GroupId = Convert.ToInt32(jArray[i]["id"].ToString()),
                     GroupName = Convert.ToString(jArray[i]["name"]),
                 });
             }
@@ -1248,7 +1246,7 @@ public abstract class weixin
                     FakeId = Convert.ToString(jArray[i]["id"]),
                     NickName = Convert.ToString(jArray[i]["nick_name"]).Replace("'", ""),
                     ReMarkName = Convert.ToString(jArray[i]["remark_name"]).Replace("'", ""),
-                   GroupID=Convert.ToInt32(((JValue)jArray[i]["group_id"]).ToString()),
+                   GroupID=Convert.ToInt32(jArray[i]["group_id"].ToString()),
                 });
             }
         }
@@ -1313,12 +1311,12 @@ public abstract class weixin
     /// <summary>
     /// 提取关键词
     /// </summary>
-    /// <param name="test"></param>
+    /// <param name="text">消息内容</param>
     /// <returns></returns>
-    public static string Get_Keyword(string test)
+    public static string Get_Keyword(string text)
     {
         // Keywords are taken from the <em> highlights in the result page.
-        string url = string.Format("http://www.baidu.com/s?wd={0}", Uri.EscapeDataString(test));
+        string url = string.Format("http://www.baidu.com/s?wd={0}", Uri.EscapeDataString(text));
         string html = GetPageHtml(url);
         // GetPageHtml gives an empty page when the request fails.
         if (string.IsNullOrEmpty(html))
