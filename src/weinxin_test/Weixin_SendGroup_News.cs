@@ -63,25 +63,25 @@ namespace weinxin_test {
                 label3.Text = "请在 信息推送的时候，控制好间隔时间。出现异常后，请停止发送！";
                 textBox1.Text = "优先发送图文信息，且仅在图文和文字信息选择一项发送！如需要独立发送文字信息，请确认未选择任何图文编号！";
                 //配置文件解密
-                Computer Key = new Computer();
+                Computer computer = new Computer();
                 // The key is built from this machine's MAC address, CPU ID and logged-in user
                 // name, so config.ini decrypts only on the same machine under the same account.
-                Config.V_Key = Key.MacAddress + Key.CpuID + Key.LoginUserName;//配置管理系统密钥.
+                Config.V_Key = computer.MacAddress + computer.CpuID + computer.LoginUserName;//配置管理系统密钥.
                 //读取配置文件
                 System.Text.StringBuilder temp = new StringBuilder(255);
                 string filepath = Application.StartupPath + "\\config.ini";
                 //mysql打开
-                int i = Config.GetPrivateProfileString("MySql", "Mysql", "轻松烹饪，快乐生活！", temp, 255, filepath);
+                Config.GetPrivateProfileString("MySql", "Mysql", "轻松烹饪，快乐生活！", temp, 255, filepath);
                 MySqlHelper.Conn = Config.Decrypt(temp.ToString());//打开需要先解密.
                 //微信相关
                 string appname = "Weixin";
-                i = Config.GetPrivateProfileString(appname, "ID", "轻松烹饪，快乐生活！", temp, 255, filepath);
+                Config.GetPrivateProfileString(appname, "ID", "轻松烹饪，快乐生活！", temp, 255, filepath);
                 weixin.LoginUser = Config.Decrypt(temp.ToString());
-                i = Config.GetPrivateProfileString(appname, "pwd", "轻松烹饪，快乐生活！", temp, 255, filepath);
+                Config.GetPrivateProfileString(appname, "pwd", "轻松烹饪，快乐生活！", temp, 255, filepath);
                 weixin.LoginPasswrod = Config.Decrypt(temp.ToString());
-                i = Config.GetPrivateProfileString(appname, "fakeid", "轻松烹饪，快乐生活！", temp, 255, filepath);
+                Config.GetPrivateProfileString(appname, "fakeid", "轻松烹饪，快乐生活！", temp, 255, filepath);
                 weixin.Login_fakeID = Config.Decrypt(temp.ToString());
-                i = Config.GetPrivateProfileString(appname, "timeout", "轻松烹饪，快乐生活！", temp, 255, filepath);
+                Config.GetPrivateProfileString(appname, "timeout", "轻松烹饪，快乐生活！", temp, 255, filepath);
                 weixin.strLoingMinutes = Config.Decrypt(temp.ToString());
                 //组合登录信息
                 weixin.LoginInfo.Login_fakeID = weixin.Login_fakeID;
@@ -105,8 +105,8 @@ namespace weinxin_test {
                 }
                 // If no groups were added, this throws; the catch below shows it as a message box.
                 comboBox1.SelectedIndex = 0;
-            } catch (Exception v) {
-                MessageBox.Show("erro" + v.ToString(), "温馨提示！");
+            } catch (Exception ex) {
+                MessageBox.Show("erro" + ex.ToString(), "温馨提示！");
             }
         }
 
@@ -156,13 +156,13 @@ namespace weinxin_test {
                     //加载内容
                     String Title = "内容：";
                     // Only the last item's title and description are kept for the summary line.
-                    foreach (var abc in img.appmsgList) {
-                        Title = abc.title + abc.desc;
+                    foreach (var appMsg in img.appmsgList) {
+                        Title = appMsg.title + appMsg.desc;
                     }
                     // The item text is the appId. Checking it in checkedListBox2 makes it the news
                     // item to send.
                     checkedListBox2.Items.Add(img.appId);
-                    textBox2.Text += "appid:" + img.appId + " 时间：" + img.time + "图文数量：" + img.count + Title.ToString().Replace("&nbsp;", "") + "\r\n";
+                    textBox2.Text += "appid:" + img.appId + " 时间：" + img.time + "图文数量：" + img.count + Title.Replace("&nbsp;", "") + "\r\n";
                 }
             } catch (Exception ex) {
                 MessageBox.Show("获取图文信息错误！" + ex.ToString(), "温馨提示");
@@ -279,7 +279,7 @@ namespace weinxin_test {
             // ItemCheck fires before the state changes, so the new state is read from e.NewValue.
             if (e.NewValue == CheckState.Checked) {
                 appMsgId = checkedListBox2.Items[e.Index].ToString();
-                MessageBox.Show("您需要群发的图文编号：" + appMsgId.ToString(), "温馨提示！");
+                MessageBox.Show("您需要群发的图文编号：" + appMsgId, "温馨提示！");
             }
         }
 
@@ -346,14 +346,13 @@ namespace weinxin_test {
         private void button7_Click(object sender, EventArgs e) {
             try {
                 string sErrMsg;
-                DataTable dt = new DataTable();
                 // OLE DB binds "?" by position, so the parameter order must match the
                 // placeholders; the parameter name has no effect.
                 string strSql = "Select weixinfakeid,weixinnickname,weixingroup from Usercheck where  WeixinGroup = ?";
                 // The group is compared as the combo's text, the same value shown for groups
                 // loaded at startup.
                 OleDbParameter[] parameters = new OleDbParameter[] { new OleDbParameter("@WeixinGroup", comboBox1.Text) };
-                dt = AccessHelper.GetDataTable(out sErrMsg, strSql, AccessHelper._sConnString, parameters);
+                DataTable dt = AccessHelper.GetDataTable(out sErrMsg, strSql, AccessHelper._sConnString, parameters);
                 if (dt.Rows.Count > 0) {
                     for (int r = 0; r < dt.Rows.Count; r++) {
                         // Rows are added to both lists in step, keeping the same index alignment
